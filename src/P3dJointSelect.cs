@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Autodesk.ProcessPower.PartsRepository;
-using Autodesk.ProcessPower.PartsRepository.Steel;
 using Autodesk.ProcessPower.DataObjects.Expression;
 using Autodesk.ProcessPower.DataObjects;
-using Autodesk.ProcessPower.PartsRepository.Schema;
 using Autodesk.ProcessPower.P3dConnectionManager;
 
 /// <summary>

@@ -2,8 +2,6 @@ using System;
 
 using Autodesk.ProcessPower.DataObjects.Expression;
 using Autodesk.ProcessPower.PartsRepository;
-using Autodesk.ProcessPower.PartsRepository.Steel;
-using Autodesk.ProcessPower.PartsRepository.Schema;
 
 namespace Autodesk.ProcessPower.P3dConnectionManager
 {
@@ -45,6 +43,15 @@ namespace Autodesk.ProcessPower.P3dConnectionManager
             }
 
             return pManPtr;
+        }
+
+        /// <summary>
+        /// The native object belongs to the host, so it is not deleted here: releasing drops this
+        /// wrapper's pointer, and every later use throws ObjectDisposedException in CheckDisposed.
+        /// </summary>
+        private unsafe void ReleaseConnectionManager()
+        {
+            m_pConnMan = null;
         }
 
         /// <summary>

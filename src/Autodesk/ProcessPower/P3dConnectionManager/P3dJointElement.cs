@@ -3,7 +3,6 @@ using System;
 using System.Collections.Specialized;
 using System.Xml.Serialization;
 using Autodesk.ProcessPower.PartsRepository;
-using Autodesk.ProcessPower.PartsRepository.Schema;
 
 namespace Autodesk.ProcessPower.P3dConnectionManager
 {
