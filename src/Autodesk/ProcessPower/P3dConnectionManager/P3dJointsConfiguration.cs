@@ -1,7 +1,9 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
+using Autodesk.ProcessPower.DataObjects.Expression;
 
 namespace Autodesk.ProcessPower.P3dConnectionManager
 {
@@ -217,6 +219,73 @@ namespace Autodesk.ProcessPower.P3dConnectionManager
         return ( FindJoints(in_p3dpartproperties, out_p3dpartproperties, errs, ndUnits) );
       else
         return ( null );
+    }
+
+    /// <summary>
+    /// Finds the joints that connect two parts by end condition, part type and match conditions
+    /// </summary>
+    /// <param name="inprops">Properties of part 1 at its port</param>
+    /// <param name="outprops">Properties of part 2 at its port</param>
+    /// <param name="errs">Collected errors; nothing is written through it</param>
+    /// <param name="ndUnits">Nominal diameter units</param>
+    /// <returns>The joints that fit, in the index's order; empty when none does</returns>
+    public unsafe P3dJoint[] FindJoints(P3dPartProperties inprops, P3dPartProperties outprops, NativeBlock24C* errs, string ndUnits)
+    {
+      ArrayList found = new ArrayList();
+      ArrayList candidates = Joints.FindJointsForEndConditions(inprops.GetEndCondition(), outprops.GetEndCondition());
+
+      if (candidates != null)
+        foreach (P3dJoint joint in candidates)
+        {
+          // E1 is the part whose end condition is on side 1 of the joint; inprops where both fit.
+          bool inIsE1 = HasItem(joint.EndConditions1, inprops.GetEndCondition()) && HasItem(joint.EndConditions2, outprops.GetEndCondition());
+          P3dPartProperties e1 = inIsE1 ? inprops : outprops;
+          P3dPartProperties e2 = inIsE1 ? outprops : inprops;
+
+          if ((joint.PartTypes1.Count > 0 && !HasItem(joint.PartTypes1, e1.GetPartType())) ||
+              (joint.PartTypes2.Count > 0 && !HasItem(joint.PartTypes2, e2.GetPartType())))
+            continue;
+
+          // A match condition that can't be parsed for these parts means the joint does not fit; an
+          // optional one is left out then.
+          if (!String.IsNullOrEmpty(joint.MatchCondition) && ConditionHolds(joint.MatchCondition, e1, e2, ndUnits) != true)
+            continue;
+          if (!String.IsNullOrEmpty(joint.OptionalMatchCondition) && ConditionHolds(joint.OptionalMatchCondition, e1, e2, ndUnits) == false)
+            continue;
+
+          found.Add(joint);
+        }
+
+      return ( (P3dJoint[]) found.ToArray(typeof(P3dJoint)) );
+    }
+
+    /// <summary>
+    /// Whether the list holds the text, without regard to case
+    /// </summary>
+    private static bool HasItem(ArrayList list, string text)
+    {
+      foreach (object item in list)
+        if (String.Compare(item.ToString(), text, true) == 0)
+          return ( true );
+
+      return ( false );
+    }
+
+    /// <summary>
+    /// Evaluates a match condition with E1 and E2 standing for the two parts
+    /// </summary>
+    /// <returns>Whether it holds, or null when it can't be parsed for these parts</returns>
+    private static bool? ConditionHolds(string condition, P3dPartProperties e1, P3dPartProperties e2, string ndUnits)
+    {
+      JointConditionContext ctx = new JointConditionContext(e1, e2, ndUnits);
+      try
+      {
+        return ( PnPQryParser.Parse(condition, new JointProduction(ctx)).executeBExpr(ctx) );
+      }
+      catch (PnPExpressionException)
+      {
+        return ( null );
+      }
     }
 
     /// <summary>

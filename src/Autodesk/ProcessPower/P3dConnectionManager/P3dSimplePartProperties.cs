@@ -18,6 +18,22 @@ namespace Autodesk.ProcessPower.P3dConnectionManager
     private readonly Dictionary<string, object> partProps = null;
     private readonly Dictionary<string, object> portProps = null;
     private string m_partType;
+
+    /// <summary>
+    /// Initializes a new instance of the <see cref="P3dSimplePartProperties"/> class
+    /// </summary>
+    /// <param name="partsRepository">Repository that defines the properties</param>
+    /// <param name="partType">Part type</param>
+    /// <param name="partProps">Part property values by name</param>
+    /// <param name="portProps">Port property values by name</param>
+    public P3dSimplePartProperties(PartsRepository.PartsRepository partsRepository, string partType, Dictionary<string, object> partProps, Dictionary<string, object> portProps)
+    {
+      this.partsRepository = partsRepository;
+      m_partType = partType;
+      this.partProps = partProps;
+      this.portProps = portProps;
+    }
+
     /// <summary>
     /// Retrieves the Part type
     /// </summary>
@@ -104,6 +120,15 @@ namespace Autodesk.ProcessPower.P3dConnectionManager
         return ( propvalue.ToString() );
       else
         return ( "" );
+    }
+
+    /// <summary>
+    /// Gets the Nominal diameter of the port
+    /// </summary>
+    /// <returns>The NominalDiameter set as the port's "NominalDiameter" value, or null</returns>
+    public override NominalDiameter GetNominalDiameter()
+    {
+      return ( GetPortProperty("NominalDiameter") as NominalDiameter );
     }
   }
 }

@@ -12,6 +12,17 @@ namespace Autodesk.ProcessPower.P3dConnectionManager
     private PartsRepository.Port m_port;
 
     /// <summary>
+    /// Initializes a new instance of the <see cref="P3dSpecPartProperties"/> class
+    /// </summary>
+    /// <param name="part">Catalogue part</param>
+    /// <param name="port">Port of the part</param>
+    public P3dSpecPartProperties(PartsRepository.Part part, PartsRepository.Port port)
+    {
+      m_part = part;
+      m_port = port;
+    }
+
+    /// <summary>
     /// Retrieves the part type
     /// </summary>
     /// <returns>Part type</returns>
@@ -96,6 +107,27 @@ namespace Autodesk.ProcessPower.P3dConnectionManager
     public override PartsRepository.NominalDiameter GetNominalDiameter()
     {
       return ( m_port.NominalDiameter );
+    }
+  }
+
+  /// <summary>
+  /// Gets the part properties of catalogue parts
+  /// </summary>
+  public static class P3dPartExtensions
+  {
+    /// <summary>
+    /// Gets the properties of a part at one of its ports
+    /// </summary>
+    /// <param name="part">Catalogue part</param>
+    /// <param name="portName">Port name</param>
+    /// <returns>P3dSpecPartProperties, or null when the part has no such port</returns>
+    public static P3dSpecPartProperties GetP3dPartProperties(this PartsRepository.Part part, string portName)
+    {
+      PartsRepository.Port port = part.GetPort(portName);
+      if (port == null)
+        return ( null );
+
+      return ( new P3dSpecPartProperties(part, port) );
     }
   }
 }
