@@ -518,14 +518,15 @@ class FilterFormater : PnPSQLFormatter
             return PnPDatabase.ToSQLLiteral(pProps.GetNominalDiameter().ToString());
         }
 
-        // Port value wins over part value; if neither exists an empty string is emitted.
+        // Port value wins over part value; if neither exists NULL is emitted, which the Qry_Eq
+        // branch turns into an Is Null test.
         object value = pProps.GetPortProperty(objRef.Name.Name.Body);
         if (value == null)
         {
             value = pProps.GetPartProperty(objRef.Name.Name.Body);
             if (value == null)
             {
-                return String.Empty;
+                return "NULL";
             }
         }
 

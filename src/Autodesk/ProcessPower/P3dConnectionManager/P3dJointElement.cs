@@ -121,6 +121,37 @@ namespace Autodesk.ProcessPower.P3dConnectionManager
         }
 
         /// <summary>
+        /// Finds the parts of this element's part type that the filter selects, its E1 and E2 names
+        /// taking the values of iprops and oprops. An empty filter selects every part; one that
+        /// can't be parsed throws PnPExpressionException. Nothing is written through errs.
+        /// </summary>
+        public unsafe PartQueryResults FindSpecParts(string filter, PartsRepository.PartsRepository rep, P3dPartProperties iprops, P3dPartProperties oprops, NativeBlock24C* errs)
+        {
+            if (String.IsNullOrEmpty(filter))
+            {
+                return rep.GetParts(m_partType, "");
+            }
+
+            // The element's own filter is parsed once and kept until Filter changes; any other
+            // filter is parsed for this call alone.
+            PnPQryNode expr;
+            if (filter == m_filter)
+            {
+                if (m_expr == null)
+                {
+                    m_expr = PnPQryParser.Parse(filter, new PnPQryProduction());
+                }
+                expr = m_expr;
+            }
+            else
+            {
+                expr = PnPQryParser.Parse(filter, new PnPQryProduction());
+            }
+
+            return rep.GetParts(m_partType, expr.ToSQLString(new FilterFormater(iprops, oprops)));
+        }
+
+        /// <summary>
         /// Managed and unmanaged release are chosen exclusively: a call with disposing true never
         /// runs the unmanaged branch.
         /// </summary>
