@@ -1,3 +1,4 @@
+using System.Collections;
 using Autodesk.ProcessPower.P3dConnectionManager;
 using Xunit;
 
@@ -35,4 +36,19 @@ public class JointTests
     Assert.False(element.Equals((object)null));
   }
 
+  [Fact]
+  public void RepeatedItemsDoNotMakeDifferentListsEqual()
+  {
+    P3dJoint twice = Catalogue.Joint("Weld", "BV", "BV");
+    twice.EndConditions1.Add("BV");
+    P3dJoint mixed = Catalogue.Joint("Weld", "BV", "BV");
+    mixed.EndConditions1.Add("FL");
+    P3dJoint reordered = Catalogue.Joint("Weld", "FL", "BV");
+    reordered.EndConditions1.Add("BV");
+
+    Assert.False(twice.Equals(mixed));
+    Assert.False(mixed.Equals(twice));
+    Assert.True(mixed.Equals(reordered));
+    Assert.False(P3dJoint.CompareLists(new ArrayList { "BV" }, new ArrayList { "BV", "FL" }));
+  }
 }

@@ -291,8 +291,8 @@ namespace Autodesk.ProcessPower.P3dConnectionManager
     }
 
     /// <summary>
-    /// Equal counts plus every item of the first list found in the second; duplicates are not
-    /// counted, so ["A","A"] and ["A","B"] compare equal.
+    /// Equal counts plus every item of the first list matched by an item of the second that matches
+    /// no other, so ["A","A"] and ["A","B"] differ; the order does not matter.
     /// </summary>
     public static bool CompareLists(ArrayList sList, ArrayList tList)
     {
@@ -303,6 +303,7 @@ namespace Autodesk.ProcessPower.P3dConnectionManager
       else
       {
         bool found = true;
+        ArrayList unmatched = new ArrayList(tList);
 
         foreach (object item in sList)
         {
@@ -310,7 +311,7 @@ namespace Autodesk.ProcessPower.P3dConnectionManager
           var scondition = item as String;
           var elementCondition = item as P3dJointElement;
 
-          foreach (object titem in tList)
+          foreach (object titem in unmatched)
           {
             // Items that are neither strings nor joint elements are never found, so any such item
             // makes the lists unequal.
@@ -320,6 +321,7 @@ namespace Autodesk.ProcessPower.P3dConnectionManager
               if (scondition.Equals(titem))
               {
                 found = true;
+                unmatched.Remove(titem);
                 break;
               }
             }
@@ -328,6 +330,7 @@ namespace Autodesk.ProcessPower.P3dConnectionManager
               if (elementCondition.Equals(titem))
               {
                 found = true;
+                unmatched.Remove(titem);
                 break;
               }
             }
