@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Linq;
 using Autodesk.ProcessPower.P3dConnectionManager;
 using Xunit;
