@@ -232,13 +232,15 @@ namespace Autodesk.ProcessPower.P3dConnectionManager
     public unsafe P3dJoint[] FindJoints(P3dPartProperties inprops, P3dPartProperties outprops, NativeBlock24C* errs, string ndUnits)
     {
       ArrayList found = new ArrayList();
-      ArrayList candidates = Joints.FindJointsForEndConditions(inprops.GetEndCondition(), outprops.GetEndCondition());
+      string inEnd = inprops.GetEndCondition();
+      string outEnd = outprops.GetEndCondition();
+      ArrayList candidates = Joints.FindJointsForEndConditions(inEnd, outEnd);
 
       if (candidates != null)
         foreach (P3dJoint joint in candidates)
         {
           // E1 is the part whose end condition is on side 1 of the joint; inprops where both fit.
-          bool inIsE1 = HasItem(joint.EndConditions1, inprops.GetEndCondition()) && HasItem(joint.EndConditions2, outprops.GetEndCondition());
+          bool inIsE1 = HasItem(joint.EndConditions1, inEnd) && HasItem(joint.EndConditions2, outEnd);
           P3dPartProperties e1 = inIsE1 ? inprops : outprops;
           P3dPartProperties e2 = inIsE1 ? outprops : inprops;
 
