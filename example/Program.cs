@@ -18,8 +18,9 @@ internal static class Program
     P3dConnectorsConfiguration conf = P3dConnectorsConfiguration.FromXmlFile(Path.Combine(dir, "Joints.xml"));
 
     Part pipe = rep.GetParts("Pipe", "")[0];
-    Part flange4 = rep.GetParts("Flange", "").Find(part => (double)part["NominalDiameter"] == 4);
-    Part flange6 = rep.GetParts("Flange", "").Find(part => (double)part["NominalDiameter"] == 6);
+    PartQueryResults flanges = rep.GetParts("Flange", "");
+    Part flange4 = flanges.Find(part => (double)part["NominalDiameter"] == 4);
+    Part flange6 = flanges.Find(part => (double)part["NominalDiameter"] == 6);
 
     Print("Pipe S1 to 4\" flange S1", conf.FindJoints(pipe, "S1", flange4, "S1", null, "in"));
     Print("4\" flange S2 to 4\" flange S2", conf.FindJoints(flange4, "S2", flange4, "S2", null, "in"));
