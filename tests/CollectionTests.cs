@@ -88,5 +88,6 @@ public class CollectionTests
     Assert.Throws<ArgumentOutOfRangeException>(() => joints.CopyTo(arr, -1));
     Assert.Throws<ArgumentException>(() => joints.CopyTo(arr, 3));
     Assert.Throws<ArgumentException>(() => joints.CopyTo(new P3dJoint[0], 0));
+    new P3dJointCollection().CopyTo(new P3dJoint[0], 0);
   }
 }

@@ -170,7 +170,7 @@ namespace Autodesk.ProcessPower.P3dConnectionManager
 
       // The target must hold every item from startAt on; for example 3 joints at startAt 2 need an
       // array of at least 5.
-      if ((arr.Rank == 1) && (startAt < arr.Length) && ((this.Count + startAt) <= arr.Length))
+      if ((arr.Rank == 1) && (startAt <= arr.Length) && ((this.Count + startAt) <= arr.Length))
       {
         int x = 0;
         foreach (P3dJoint item in this)
