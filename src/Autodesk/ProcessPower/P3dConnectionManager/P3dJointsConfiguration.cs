@@ -71,12 +71,16 @@ namespace Autodesk.ProcessPower.P3dConnectionManager
     /// <param name="filename"> Name of the filename.</param>
     public void ToXmlFile(string filename)
     {
-      // The writer is closed only on success; an exception in Serialize leaves the file open.
+      // The writer is closed on both paths, so the file is released even when saving fails.
       StreamWriter xmlwriter = new StreamWriter(filename);
-
-      s_serializer.Serialize(xmlwriter, this);
-
-      xmlwriter.Close();
+      try
+      {
+        s_serializer.Serialize(xmlwriter, this);
+      }
+      finally
+      {
+        xmlwriter.Close();
+      }
     }
 
     /// <summary><para>Serialize configuration data to an <see cref="P3dJointsConfiguration"/> xml stream.</para></summary>
