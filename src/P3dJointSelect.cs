@@ -513,9 +513,11 @@ class FilterFormater : PnPSQLFormatter
             return base.ToSQLString(node);
         }
 
+        // A part with no size gives NULL, as a missing value does below.
         if (bNd)
         {
-            return PnPDatabase.ToSQLLiteral(pProps.GetNominalDiameter().ToString());
+            NominalDiameter nd = pProps.GetNominalDiameter();
+            return (nd == null) ? "NULL" : PnPDatabase.ToSQLLiteral(nd.ToString());
         }
 
         // Port value wins over part value; if neither exists NULL is emitted, which the Qry_Eq

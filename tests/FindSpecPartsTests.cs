@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Autodesk.ProcessPower.DataObjects.Expression;
 using Autodesk.ProcessPower.P3dConnectionManager;
 using Autodesk.ProcessPower.PartsRepository;
@@ -36,6 +37,9 @@ public unsafe class FindSpecPartsTests
     Assert.Equal(new long[] { 4, 5, 6, 7 }, Find("", m_flange150, m_flange300));
     // E1's schedule is missing: the equality becomes an Is Null test.
     Assert.Equal(new long[] { 4, 6 }, Find("Schedule=E1.Schedule AND PressureClass=E1.PressureClass", m_flange150, m_flange300));
+    // So does a part given by hand without a size.
+    P3dPartProperties noSize = new P3dSimplePartProperties(m_rep, "Flange", new Dictionary<string, object>(), new Dictionary<string, object> { { "EndType", "FL" } });
+    Assert.Empty(Find("NominalDiameter=E1.NominalDiameter", noSize, m_flange300));
     Assert.Equal(new long[] { 7 }, Find("Schedule=E1.Schedule AND NOT (PressureClass=150 OR NominalDiameter=6)", m_flange300, m_flange150));
     Assert.Equal(new long[] { 5, 7 }, Find("NominalDiameter IN (E1.NominalDiameter, 8) AND PressureClass IN (E2.PressureClass)", m_flange150, m_flange300));
   }
