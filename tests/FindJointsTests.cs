@@ -55,6 +55,7 @@ public unsafe class FindJointsTests
     Assert.Empty(conf.FindJoints(flange150, "S2", flange300, "S2", null, "in"));
     Assert.Empty(conf.FindJoints(pipe, "S1", flange150, "S2", null, "in"));
     Assert.Null(conf.FindJoints(pipe, "S3", flange150, "S1", null, "in"));
+    Assert.Empty(new P3dConnectorsConfiguration(null).FindJoints(pipe, "S1", flange150, "S1", null, "in"));
   }
 
   [Fact]

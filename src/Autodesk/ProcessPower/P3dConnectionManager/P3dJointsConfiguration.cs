@@ -238,7 +238,8 @@ namespace Autodesk.ProcessPower.P3dConnectionManager
       ArrayList found = new ArrayList();
       string inEnd = inprops.GetEndCondition();
       string outEnd = outprops.GetEndCondition();
-      ArrayList candidates = Joints.FindJointsForEndConditions(inEnd, outEnd);
+      // With no configuration set there are no joints to find.
+      ArrayList candidates = (Joints == null) ? null : Joints.FindJointsForEndConditions(inEnd, outEnd);
 
       if (candidates != null)
         foreach (P3dJoint joint in candidates)
