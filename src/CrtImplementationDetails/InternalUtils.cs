@@ -7,7 +7,7 @@ using System.Security;
 using System.Runtime.ConstrainedExecution;
 using System.Runtime.CompilerServices;
 
-namespace b
+namespace CrtImplementationDetails
 {
     [Serializable]
     internal class ModuleLoadException : Exception
