@@ -60,8 +60,7 @@ namespace CrtImplementationDetails
         protected ModuleLoadExceptionHandlerException(SerializationInfo info, StreamingContext context) :
             base(info, context)
         {
-            String value = "NestedException";
-            NestedException = (System.Exception)info.GetValue(value, typeof(Exception));
+            NestedException = (System.Exception)info.GetValue("NestedException", typeof(Exception));
         }
 
         public ModuleLoadExceptionHandlerException(string message, Exception innerException, Exception nestedException) :
