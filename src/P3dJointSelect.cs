@@ -105,19 +105,16 @@ class PartPropertyReference : PnPQryObjectRef
             P3dPartProperties pProps = null;
             PnPColumn pPortProp, pProp;
 
-            JointConditionContext ctx = m_ctx;
-            PnPIdent qin = new PnPIdent("E1");
-            if (this.Name.Schema.CompareTo(qin) == 0)
+            if (this.Name.Schema.CompareTo(new PnPIdent("E1")) == 0)
             {
-                pProps = ctx.InProps;
+                pProps = m_ctx.InProps;
                 m_bInProp = true;
             }
             else
             {
-                PnPIdent qout = new PnPIdent("E2");
-                if (this.Name.Schema.CompareTo(qout) == 0)
+                if (this.Name.Schema.CompareTo(new PnPIdent("E2")) == 0)
                 {
-                    pProps = ctx.OutProps;
+                    pProps = m_ctx.OutProps;
                     m_bInProp = false;
                 }
             }
@@ -129,7 +126,6 @@ class PartPropertyReference : PnPQryObjectRef
             }
 
             Boolean bPortProp = false;
-            Boolean bPartProp = false;
 
             // Port properties are checked before part properties, so a name defined on both
             // resolves to the port one.
@@ -137,13 +133,11 @@ class PartPropertyReference : PnPQryObjectRef
             if (pPortProp != null)
             {
                 bPortProp = true;
-                String ident = "NominalDiameter";
                 // Nominal diameter is typed as NominalDiameter rather than its column type so
                 // comparisons use that type.
-                byte ret = (byte)((PnPDatabase.CompareIdentifiers(pPortProp.Name, ident) == 0) ? 1 : 0);
-                m_bNd = ret != 0;
-                if (ret != 0)
-                {                        
+                m_bNd = PnPDatabase.CompareIdentifiers(pPortProp.Name, "NominalDiameter") == 0;
+                if (m_bNd)
+                {
                     t = typeof(NominalDiameter);
                 }
                 else
@@ -156,13 +150,11 @@ class PartPropertyReference : PnPQryObjectRef
                 pProp = pProps.GetPartPropertyDefinition(this.Name.Name.Body);
                 if (pProp != null)
                 {
-                    bPartProp = true;
                     t = pProp.ColumnType;
                 }
                 else
                 {
-                    String pnext = this.Name.Name.Body;
-                    throw new System.Exception(String.Format("Property {0}not found.", pnext));
+                    throw new System.Exception(String.Format("Property {0}not found.", this.Name.Name.Body));
                 }
             }
 
@@ -413,21 +405,21 @@ class FilterFormater : PnPSQLFormatter
 {
     P3dPartProperties m_iprops;
     P3dPartProperties m_oprops;
-    Dictionary<PnPIdent, PnPIdent> m_portMapper;
+    Dictionary<PnPIdent, PnPIdent> m_qualifierMapper;
     Boolean m_qualifierMapped;
 
     public FilterFormater(P3dPartProperties iprops, P3dPartProperties oprops)
     {
         m_iprops = iprops;
         m_oprops = oprops;
-        m_portMapper = null;
+        m_qualifierMapper = null;
         m_qualifierMapped = false;
     }
 
     public Dictionary<PnPIdent, PnPIdent> QualifierMapper
     {
-        get { return m_portMapper; }
-        set { m_portMapper = value; }
+        get { return m_qualifierMapper; }
+        set { m_qualifierMapper = value; }
     }
 
     public Boolean QualifierMapped
@@ -442,9 +434,8 @@ class FilterFormater : PnPSQLFormatter
 
     public override string ToSQLString(PnPQryNode node)
     {
-        PnPQryObjectRef objRef;
+        PnPQryObjectRef objRef = null;
         P3dPartProperties pProps = null;
-        objRef     = null;
         Boolean bNd = false;
 
         if(node.Type() == EQryNodeType.Qry_ObjectRef)
@@ -468,12 +459,12 @@ class FilterFormater : PnPSQLFormatter
             {
                 // Other qualifiers are renamed through the mapper when present and emitted as
                 // column names; QualifierMapped records that this happened.
-                if (m_portMapper != null)
+                if (m_qualifierMapper != null)
                 {
-                    if (m_portMapper.ContainsKey(objRef.Name.Schema))
+                    if (m_qualifierMapper.ContainsKey(objRef.Name.Schema))
                     {
                         PnPQryObjectName qualName = (PnPQryObjectName)objRef.Name.Clone();
-                        qualName.Schema = m_portMapper[qualName.Schema];
+                        qualName.Schema = m_qualifierMapper[qualName.Schema];
                         m_qualifierMapped = true;
                         return qualName.ToSQLString(null);
                     }
@@ -482,29 +473,27 @@ class FilterFormater : PnPSQLFormatter
         }
         else if (node.Type() == EQryNodeType.Qry_Eq)
         {
-            string RightRow, LeftRow;
-            bool LEmpty, REmpty;
+            string rightSql, leftSql;
+            bool leftNull, rightNull;
             PnPQryEq pNode = (PnPQryEq)node;
-            PnPQryNode pNode1 = pNode.Left;
-            PnPQryNode pNode2 = pNode.Right;
 
-            LeftRow = pNode1.ToSQLString(this);
-            RightRow = pNode2.ToSQLString(this);
+            leftSql = pNode.Left.ToSQLString(this);
+            rightSql = pNode.Right.ToSQLString(this);
 
             // A side rendered as NULL turns the equality into an Is Null test, since "=NULL" never
             // matches in SQL; both NULL gives "1=1".
-            LEmpty = String.Compare(LeftRow, "NULL", true) == 0;
-            REmpty = String.Compare(RightRow, "NULL", true) == 0;
-            if (LEmpty)
+            leftNull = String.Compare(leftSql, "NULL", true) == 0;
+            rightNull = String.Compare(rightSql, "NULL", true) == 0;
+            if (leftNull)
             {
-                if (REmpty) return "1=1";
-                return String.Format("{0} Is Null", RightRow);
+                if (rightNull) return "1=1";
+                return String.Format("{0} Is Null", rightSql);
             }
-            if (REmpty)
+            if (rightNull)
             {
-                return String.Format("{0} Is Null", LeftRow);
+                return String.Format("{0} Is Null", leftSql);
             }
-            return String.Format("{0}={1}", LeftRow, RightRow);
+            return String.Format("{0}={1}", leftSql, rightSql);
         }
 
         // Nodes that are not E1 or E2 references fall back to the default formatting.
