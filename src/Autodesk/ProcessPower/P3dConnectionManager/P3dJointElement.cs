@@ -111,13 +111,11 @@ namespace Autodesk.ProcessPower.P3dConnectionManager
         }
 
         /// <summary>
-        /// Copies the stored filter to a local before delegating, so the overload works on the
-        /// filter as it was at call time.
+        /// Finds the parts that this element's own filter selects.
         /// </summary>
         public unsafe PartQueryResults FindSpecParts(PartsRepository.PartsRepository rep, P3dPartProperties iprops, P3dPartProperties oprops, NativeBlock24C* errs)
         {
-            String filter = m_filter;
-            return FindSpecParts(filter, rep, iprops, oprops, errs);
+            return FindSpecParts(m_filter, rep, iprops, oprops, errs);
         }
 
         /// <summary>
