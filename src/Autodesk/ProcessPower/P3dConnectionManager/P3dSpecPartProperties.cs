@@ -42,12 +42,7 @@ namespace Autodesk.ProcessPower.P3dConnectionManager
     {
       // The column is looked up under this part's own type, so the same property name can resolve
       // differently for other part types.
-      PnPColumn column = m_part.Repository.GetPartColumn(m_part.PartType, propname);
-
-      if (column != null)
-        return ( column );
-
-      return ( null );
+      return ( m_part.Repository.GetPartColumn(m_part.PartType, propname) );
     }
 
     /// <summary>
@@ -57,11 +52,7 @@ namespace Autodesk.ProcessPower.P3dConnectionManager
     /// <returns>PnPColumn</returns>
     public override PnPColumn GetPortPropertyDefinition(string propname)
     {
-      PnPColumn column = m_part.Repository.GetPortColumn(propname);
-      if (column != null)
-        return ( column );
-
-      return ( null );
+      return ( m_part.Repository.GetPortColumn(propname) );
     }
 
     /// <summary>
