@@ -284,14 +284,14 @@ namespace Autodesk.ProcessPower.P3dConnectionManager
         return null;
     }
 
-    internal virtual IEnumerator GetEnumerator1()
+    internal virtual IEnumerator GetNonGenericEnumerator()
     {
       return this.GetEnumerator();
     }
 
     IEnumerator IEnumerable.GetEnumerator()
     {
-      return GetEnumerator1();
+      return GetNonGenericEnumerator();
     }
 
     /// <summary>
@@ -309,16 +309,14 @@ namespace Autodesk.ProcessPower.P3dConnectionManager
           string econdition2 = cond2.ToString();
           string econdition1 = cond1.ToString();
 
-          econditions = null;
-
-          KeyValuePair<string, string> key1 = new KeyValuePair<string, string>(econdition1, econdition2);
-          if (m_econdindex.TryGetValue(key1, out econditions))
+          KeyValuePair<string, string> key = new KeyValuePair<string, string>(econdition1, econdition2);
+          if (m_econdindex.TryGetValue(key, out econditions))
           {
             econditions.Remove(item);
             // Empty entries are dropped so that Contains for a pair turns false once its last
             // joint goes.
             if (econditions.Count == 0)
-              m_econdindex.Remove(key1);
+              m_econdindex.Remove(key);
             ret = true;
           }
         }
@@ -342,13 +340,11 @@ namespace Autodesk.ProcessPower.P3dConnectionManager
           string econdition1 = cond1.ToString();
           string econdition2 = cond2.ToString();
 
-          econditions = null;
-
-          KeyValuePair<string, string> key1 = new KeyValuePair<string, string>(econdition1, econdition2);
-          if (!m_econdindex.TryGetValue(key1, out econditions))
+          KeyValuePair<string, string> key = new KeyValuePair<string, string>(econdition1, econdition2);
+          if (!m_econdindex.TryGetValue(key, out econditions))
           {
             econditions = new ArrayList();
-            m_econdindex.Add(key1, econditions);
+            m_econdindex.Add(key, econditions);
           }
           // The same joint can reach one key twice, for example through (A,B) and (B,A), and is
           // kept only once.
@@ -387,11 +383,10 @@ namespace Autodesk.ProcessPower.P3dConnectionManager
       {
         // Current is invalid before the first MoveNext and after the end; it reads by position, so
         // changing the collection during enumeration can skip or repeat joints.
-        if ((m_pos >= 0))
+        if (m_pos >= 0)
         {
-          int indx = m_pos;
-          if (indx < m_coll.Count)
-            return ( m_coll[indx] );
+          if (m_pos < m_coll.Count)
+            return ( m_coll[m_pos] );
           else
             throw new InvalidOperationException();
         }
