@@ -160,8 +160,7 @@ namespace Autodesk.ProcessPower.P3dConnectionManager
     /// <returns><see cref="P3dJointsConfiguration"/> Object.</returns>
     public static P3dJointsConfiguration FromXmlStreamReader(StreamReader reader)
     {
-      P3dJointsConfiguration conf = (P3dJointsConfiguration) s_serializer.Deserialize(reader);
-      return ( conf );
+      return ( (P3dJointsConfiguration) s_serializer.Deserialize(reader) );
     }
 
     /// <summary>Gets P3d <see cref="P3dJoint"/> collection.</summary>
@@ -303,10 +302,9 @@ namespace Autodesk.ProcessPower.P3dConnectionManager
     /// @cmethod{P3dJointsConfiguration,ToXmlFile}
     public void ToXmlFile(string filename)
     {
-      P3dJointsConfiguration c = m_jointsconfiguration;
       // With no configuration set, the save methods do nothing and write no file.
-      if (c != null)
-        c.ToXmlFile(filename);
+      if (m_jointsconfiguration != null)
+        m_jointsconfiguration.ToXmlFile(filename);
     }
 
     /// <summary>
@@ -317,9 +315,8 @@ namespace Autodesk.ProcessPower.P3dConnectionManager
     /// @cmethod{P3dJointsConfiguration,ToXmlStream}
     public void ToXmlStream(Stream stream)
     {
-      P3dJointsConfiguration c = m_jointsconfiguration;
-      if (c != null)
-        c.ToXmlStream(stream);
+      if (m_jointsconfiguration != null)
+        m_jointsconfiguration.ToXmlStream(stream);
     }
 
     /// <summary>
@@ -328,9 +325,8 @@ namespace Autodesk.ProcessPower.P3dConnectionManager
     /// <param name="writer">serialization stream</param>
     public void ToXmlStreamWriter(StreamWriter writer)
     {
-      P3dJointsConfiguration c = m_jointsconfiguration;
-      if (c != null)
-        c.ToXmlStreamWriter(writer);
+      if (m_jointsconfiguration != null)
+        m_jointsconfiguration.ToXmlStreamWriter(writer);
     }
 
     /// <summary>
